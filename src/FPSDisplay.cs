@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class FPSDisplay : MonoBehaviour
+{
+    Text MyText;
+
+	void Awake ()
+    {
+        // Expects a Text on the same object.
+        MyText = GetComponent<Text>();
+	}
+	void Start ()
+    {
+		
+	}
+
+	void Update ()
+    {
+	}
+}

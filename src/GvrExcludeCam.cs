@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no code here.
+/// </summary>
+public class GvrExcludeCam : MonoBehaviour {
+
+}

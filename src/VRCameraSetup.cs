@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no code here.
+/// </summary>
+public class VRCameraSetup : MonoBehaviour {
+}
