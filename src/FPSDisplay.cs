@@ -17,5 +17,6 @@ public class FPSDisplay : MonoBehaviour
 
 	void Update ()
     {
+        MyText.text = Mathf.RoundToInt(1f / Time.deltaTime) + " FPS";
 	}
 }

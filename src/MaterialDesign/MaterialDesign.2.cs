@@ -23,9 +23,4 @@ namespace MaterialDesign {
         Sharp,
         None
     }
-
-    public enum DeviceType {
-        Phone,
-        Tablet
-    }
 }
