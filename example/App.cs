@@ -16,6 +16,12 @@ public static class App
         Directory.CreateDirectory(dataFolder);
         Application.persistentDataPath = Path.GetFullPath(dataFolder);
         Application.streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        SessionScenes.RegisterResources();
         SceneManager.Register("UI", () => UIScene.Create(server, Application.persistentDataPath));
+        SceneManager.Register("SwapOrientation", SessionScenes.CreateSwapOrientation);
+        SceneManager.Register("KaleidoscopeNative", () => SessionScenes.CreateSession(false));
+        SceneManager.Register("KaleidoscopeDebug", () => SessionScenes.CreateSession(true));
+        SceneManager.Register("BundleTest", () => DebugScenes.CreateBundleTest(server));
+        SceneManager.Register("Debug", DebugScenes.CreateDebug);
     }
 }

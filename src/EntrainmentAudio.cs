@@ -34,8 +34,7 @@ public class EntrainmentAudio : MonoBehaviour
     }
 
     /// <summary>
-    /// Plays Clips in order after StartIndex by polling isPlaying; a Stop from Pause also ends the
-    /// wait and moves on to the next clip.
+    /// Plays Clips in order after StartIndex by polling isPlaying; Pause stops this sequence too.
     /// </summary>
     IEnumerator WaitForClipEnd(int StartIndex)
     {
@@ -55,6 +54,7 @@ public class EntrainmentAudio : MonoBehaviour
 
     public void Pause()
     {
+        StopAllCoroutines();
         MySource.Stop();
     }
 }

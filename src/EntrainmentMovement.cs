@@ -257,9 +257,8 @@ public class InnerOscillator
         switch (Shape)
         {
             case FunctionType.Sine:
-                // Amplitude is the full Max-Min, so the output runs from Min-(Max-Min)/2 to
-                // Max+(Max-Min)/2. With a -1..1 range, that is -2..2.
-                return (Range.Max - Range.Min) * Mathf.Sin(time * 2 * Mathf.PI) + (Range.Min + ((Range.Max - Range.Min) * 0.5f));
+                // Swings half of Max-Min about the centre, so the output stays within Min..Max.
+                return (Range.Max - Range.Min) * 0.5f * Mathf.Sin(time * 2 * Mathf.PI) + (Range.Min + ((Range.Max - Range.Min) * 0.5f));
             case FunctionType.Linear:
                 // Sawtooth from Min to Max once per unit of t.
                 return Mathf.Lerp(Range.Min, Range.Max, time % 1);

@@ -136,9 +136,9 @@ public class Fader : MonoBehaviour {
 			
 			if (Mixer != null)
 			{
-				// The mixer must expose a parameter named MainVolume. It is blended from 0 to -80
-				// over the fade. Every fade in this class, in or out, uses this same direction.
-				Mixer.SetFloat("MainVolume", Mathf.Lerp(0, -80, i));
+				// The mixer must expose a parameter named MainVolume. A fade-in raises it from -80 to
+				// 0 over the fade, and a fade-out lowers it from 0 to -80.
+				Mixer.SetFloat("MainVolume", Mathf.Lerp(-80, 0, i));
 			}
 			
 			yield return null;
@@ -167,7 +167,7 @@ public class Fader : MonoBehaviour {
 			
 			if (Mixer != null)
 			{
-				Mixer.SetFloat("MainVolume", Mathf.Lerp(0, -80, i));
+				Mixer.SetFloat("MainVolume", Mathf.Lerp(-80, 0, i));
 			}
 			
 			yield return null;

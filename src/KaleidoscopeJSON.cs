@@ -10,6 +10,14 @@ public class KaleidoscopeJSON : MonoBehaviour
 	[Header("(Press F5 to output JSON to console)")]
 	public TextAsset DebugKaleido;
 
+	void Update()
+	{
+		if (Input.GetKeyDown(KeyCode.F5))
+		{
+			Debug.Log(CreateJSON(FindObjectOfType<Kaleidoscope>()));
+		}
+	}
+
 	/// <summary>
 	/// Writes the root and Center position in world space, but rotation and scale in local space.
 	/// The loader sets the same properties, so the two stay symmetric. Every child of ObjectSource

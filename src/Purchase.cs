@@ -67,6 +67,7 @@ public class Purchaser : MonoBehaviour, IStoreListener {
 			return;
 		}
 		
+		OnPurchaseInitiate.Invoke();
 		controller.InitiatePurchase(ProductID);
 	}
 	

@@ -204,6 +204,7 @@ public class RegisterLoginManager : MonoBehaviour
 			Global.CurrentUser = new User(RegisterResult.Data[0]);
 			User.Serialize(Global.CurrentUser);
 			
+			Global.IsLoggedIn = true;
 			Global.IsPremium = (Global.CurrentUser.is_premium == 1);
 			
 			if (OnRegisterSuccess != null)

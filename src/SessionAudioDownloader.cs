@@ -176,9 +176,8 @@ public class SessionAudioDownloader : MonoBehaviour
         }
 
         DownloadTarget = Global.GetSingleScript(TargetType, TargetTime);
-        // Integer division by 1024 twice, so the size is truncated before rounding; 5,000,000
-        // bytes gives 4 MB.
-        TotalSizeMB = Mathf.RoundToInt(DownloadTarget.audio_size / 1024 / 1024);
+        // Divided in floating point before rounding, so 5,000,000 bytes gives 5 MB.
+        TotalSizeMB = Mathf.RoundToInt(DownloadTarget.audio_size / 1024f / 1024f);
 
         Progress = 0;
         Debug.Log("Progress = " + Progress);

@@ -142,12 +142,10 @@ public class SessionManager : MonoBehaviour
         }
         // Ends one frame early so OnSessionEnd fires once the next step would pass the end; this
         // frame still updates the values.
-        if (CurrentSessionTime + Time.deltaTime >= SessionEndTime)
+        if (CurrentSessionTime + Time.deltaTime >= SessionEndTime - SessionStartTime)
         {
             EndSession();
         }
-        // SessionEndTime is an absolute time while CurrentSessionTime is relative to the start, so
-        // the check above compares them only when the session began at time zero.
         CurrentSessionTime = Time.time - SessionStartTime;
         CurrentSessionFrequency = Script.GetFrequencyAtTime(CurrentSessionTime);
         if (UseDebugFrequency)

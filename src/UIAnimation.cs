@@ -18,8 +18,9 @@ public class UIAnimation
 	public UIAnimation(UIAnimation source)
 	{
 		this.Name = source.Name;
-		// Shares the arrays with the source instead of copying them. TargetLocation and the event
-		// subscribers are not copied.
+		this.TargetLocation = source.TargetLocation;
+		// Shares the arrays with the source instead of copying them. The event subscribers are not
+		// copied.
 		this.Lerpers = source.Lerpers;
 		this.LerpValues = source.LerpValues;
 	}

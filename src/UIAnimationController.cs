@@ -158,8 +158,8 @@ public class UIAnimationController : MonoBehaviour
 
         for (int i = 0; i < UIAnim.Lerpers.Length; i++)
         {
-            // The end handler is added on every play and never removed, so replaying the same
-            // animation adds it again to each lerper.
+            // The end handler is removed again once the animation ends, so a replay counts each
+            // lerper's end once.
             UIAnim.Lerpers[i].OnLerpEnd += UIAnim.IncrementFinishedLerpers;
             UIAnim.Lerpers[i].Lerp(UIAnim.LerpValues[i].StartIndex, UIAnim.LerpValues[i].StopIndex, UIAnim.LerpValues[i].Easing, UIAnim.LerpValues[i].LerpTime, UIAnim.LerpValues[i].DelayedStart);
         }
@@ -171,6 +171,11 @@ public class UIAnimationController : MonoBehaviour
             // Progress stays at 0.5 for the whole run and does not measure real progress.
             progress[UIAnim.Name] = 0.5f;
             yield return null;
+        }
+
+        for (int i = 0; i < UIAnim.Lerpers.Length; i++)
+        {
+            UIAnim.Lerpers[i].OnLerpEnd -= UIAnim.IncrementFinishedLerpers;
         }
 
         UIAnim.TriggerEnd();

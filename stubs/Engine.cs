@@ -335,7 +335,7 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
         }
 
-        static void StopCoroutinesOf(MonoBehaviour mb)
+        internal static void StopCoroutinesOf(MonoBehaviour mb)
         {
             foreach (Coroutine co in coroutines) if (co.owner == (object)mb) co.stopped = true;
         }

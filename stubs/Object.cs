@@ -190,6 +190,8 @@ namespace UnityEngine
         {
             if (routine != null) routine.stopped = true;
         }
+
+        public void StopAllCoroutines() { Engine.StopCoroutinesOf(this); }
     }
 
     public class YieldInstruction { }

@@ -243,7 +243,7 @@ namespace UnityEngine
             switch (value)
             {
                 case null: return "null";
-                case string s: return "\"" + s + "\"";
+                case string s: return "\"" + (depth > 0 && s.Length > 40 ? s.Substring(0, 40) + "..." : s) + "\"";
                 case bool b: return b ? "true" : "false";
                 case float f: return f.ToString("0.###", invariant);
                 case double d: return d.ToString("0.###", invariant);

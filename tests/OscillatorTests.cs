@@ -4,8 +4,10 @@ using Xunit;
 
 public class OscillatorTests
 {
-    // One shape of each Ease family; eased is the curve at 0.25 of its half-cycle.
+    // One shape of each Ease family, and Sine; eased is where the shape stands, 0..1 between Min
+    // and Max, an eighth into its period.
     [Theory]
+    [InlineData(FunctionType.Sine, 0.853553f)]
     [InlineData(FunctionType.QuadraticOut, 0.4375f)]
     [InlineData(FunctionType.CubicInOut, 0.0625f)]
     public void FullOscillatorMovesItsTargetThroughTheTransformAccessor(FunctionType shape, float eased)
