@@ -96,6 +96,7 @@ internal static class Build
         RectTransform rect = Rect(name, parent);
         LoadingSpinner spinner = rect.gameObject.AddComponent<LoadingSpinner>();
         spinner.MyGroup = rect.gameObject.AddComponent<CanvasGroup>();
+        spinner.SpinnerColors.SetKeys(new[] { new GradientColorKey(new Color(0.3f, 0.6f, 1f), 0), new GradientColorKey(new Color(0.6f, 0.4f, 0.9f), 1) }, new[] { new GradientAlphaKey(1, 0), new GradientAlphaKey(1, 1) });
         spinner.Spinners = new[] { Image(name + "_1", rect, Color.white), Image(name + "_2", rect, Color.white), Image(name + "_3", rect, Color.white) };
         return spinner;
     }

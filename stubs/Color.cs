@@ -17,21 +17,12 @@ namespace UnityEngine
         public static Color black => new Color(0f, 0f, 0f, 1f);
         public static Color red => new Color(1f, 0f, 0f, 1f);
         public static Color green => new Color(0f, 1f, 0f, 1f);
-        public static Color blue => new Color(0f, 0f, 1f, 1f);
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
 
         public static Color Lerp(Color a, Color b, float t)
         {
             t = Mathf.Clamp01(t);
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
-
-        public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
-        public static bool operator !=(Color x, Color y) => !(x == y);
-
-        public override bool Equals(object other) =>
-            other is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a);
-        public override int GetHashCode() => HashCode.Combine(r, g, b, a);
 
         public override string ToString() =>
             string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
@@ -56,9 +47,9 @@ namespace UnityEngine
     [Serializable]
     public class Gradient
     {
-        // Kept sorted by time (stable, so equal times keep their given order).
-        private GradientColorKey[] colors;
-        private GradientAlphaKey[] alphas;
+        // Kept sorted by time.
+        [SerializeField] private GradientColorKey[] colors;
+        [SerializeField] private GradientAlphaKey[] alphas;
 
         public Gradient()
         {
@@ -66,22 +57,10 @@ namespace UnityEngine
                 new[] { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) });
         }
 
-        public GradientColorKey[] colorKeys
-        {
-            get => (GradientColorKey[])colors.Clone();
-            set => colors = (value ?? new GradientColorKey[0]).OrderBy(k => k.time).ToArray();
-        }
-
-        public GradientAlphaKey[] alphaKeys
-        {
-            get => (GradientAlphaKey[])alphas.Clone();
-            set => alphas = (value ?? new GradientAlphaKey[0]).OrderBy(k => k.time).ToArray();
-        }
-
         public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
         {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
+            colors = colorKeys.OrderBy(k => k.time).ToArray();
+            alphas = alphaKeys.OrderBy(k => k.time).ToArray();
         }
 
         public Color Evaluate(float time)

@@ -190,7 +190,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
     }
 
@@ -215,7 +214,7 @@ namespace UnityEngine
                 float distance = -b - root >= 0 ? -b - root : -b + root;
                 if (distance < 0 || (hit && distance >= hitInfo.distance)) continue;
                 hit = true;
-                hitInfo = new RaycastHit { collider = sphere, point = ray.GetPoint(distance), distance = distance };
+                hitInfo = new RaycastHit { collider = sphere, distance = distance };
             }
             return hit;
         }

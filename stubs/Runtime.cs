@@ -79,7 +79,7 @@ namespace UnityEngine
         public static int height { get { return Landscape ? 1080 : 1920; } }
     }
 
-    public enum KeyCode { None, Return = 13, Escape = 27, Space = 32, F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12 }
+    public enum KeyCode { None, Escape = 27, F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12 }
 
     public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
 
@@ -314,7 +314,7 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine.XR
 {
-    public enum XRNode { LeftEye, RightEye, CenterEye, Head }
+    public enum XRNode { CenterEye = 2 }
 
     public static class XRSettings
     {

@@ -59,23 +59,11 @@ namespace SimpleJSON
         public int AsInt =>
             double.TryParse(NumberText(), NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? (int)Math.Truncate(d) : 0;
 
-        public bool AsBool
-        {
-            get
-            {
-                if (!(Node is JsonValue)) return false;
-                JsonValueKind kind = Node.GetValueKind();
-                if (kind == JsonValueKind.True) return true;
-                if (kind == JsonValueKind.String && bool.TryParse(Node.GetValue<string>().Trim(), out bool b)) return b;
-                return double.TryParse(NumberText(), NumberStyles.Float, CultureInfo.InvariantCulture, out double d) && d != 0;
-            }
-        }
+        public bool AsBool => Node is JsonValue && Node.GetValueKind() == JsonValueKind.True;
 
         public JSONArray AsArray => Node is JsonArray a ? new JSONArray(a) : new JSONArray();
 
-        // NaN and infinities are not valid JSON numbers, so they are stored as strings that AsFloat reads back.
-        public static implicit operator JSONNode(float value) =>
-            new JSONNode(float.IsFinite(value) ? JsonValue.Create(value) : JsonValue.Create(value.ToString(CultureInfo.InvariantCulture)));
+        public static implicit operator JSONNode(float value) => new JSONNode(JsonValue.Create(value));
         public static implicit operator JSONNode(int value) => new JSONNode(JsonValue.Create(value));
         public static implicit operator JSONNode(bool value) => new JSONNode(JsonValue.Create(value));
         public static implicit operator JSONNode(string value) => new JSONNode(JsonValue.Create(value));
@@ -103,13 +91,6 @@ namespace SimpleJSON
             return Node.ToJsonString(options);
         }
 
-        // A JsonNode can have only one parent, so a node already inside a container (or this
-        // container's own root, which would make a cycle) is copied before being added.
-        internal JsonNode Detached(JSONNode value)
-        {
-            JsonNode n = value?.Node;
-            return n != null && (n.Parent != null || n == Node.Root) ? n.DeepClone() : n;
-        }
     }
 
     public class JSONObject : JSONNode
@@ -119,7 +100,7 @@ namespace SimpleJSON
 
         public void Add(string key, JSONNode value)
         {
-            ((JsonObject)Node)[key] = Detached(value);
+            ((JsonObject)Node)[key] = value.Node;
         }
     }
 
@@ -130,7 +111,7 @@ namespace SimpleJSON
 
         public void Add(JSONNode value)
         {
-            ((JsonArray)Node).Add(Detached(value));
+            ((JsonArray)Node).Add(value.Node);
         }
 
         public int Count => ((JsonArray)Node).Count;

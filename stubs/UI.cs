@@ -27,8 +27,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { listeners.Add(call); }
 
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-
         public void Invoke()
         {
             foreach (UnityAction call in listeners.ToArray()) call();
@@ -43,8 +41,6 @@ namespace UnityEngine.Events
         internal override int ListenerCount { get { return listeners.Count; } }
 
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
 
         public void Invoke(T0 arg0)
         {
