@@ -117,7 +117,7 @@ namespace UnityEngine
                     case "show":
                         return Show();
                     case "inspect":
-                        return Inspect(name);
+                        return Inspect(line.Trim().Substring(verb.Length).Trim());
                     default:
                         return "unknown command: " + verb;
                 }
