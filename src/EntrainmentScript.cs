@@ -152,8 +152,12 @@ public class EntrainmentScript
 			return false;
 		}
 		
-		// Needs at least two keyframes, otherwise the indexing in CreateFrequencyMapFromKeyframes
-		// throws.
+		if(Times.Count < 2)
+		{
+			Debug.LogError("Failed to add keyframes - needs at least two keyframes");
+			return false;
+		}
+		
 		FrequencyMap = CreateFrequencyMapFromKeyframes(Times.ToArray(), Frequencies.ToArray(), Length);
 		return true;
 	}
@@ -208,7 +212,7 @@ public class EntrainmentScript
 		{
 			string[] KeySplit = KeyFrames[f].Split(new string[]{","}, StringSplitOptions.RemoveEmptyEntries);
 			
-			bool success = true;
+			bool success = KeySplit.Length > 1;
 			success = success && float.TryParse(KeySplit[0], out Times[f]);
 			success = success && float.TryParse(KeySplit[1], out Frequencies[f]);
 			

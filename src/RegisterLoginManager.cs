@@ -75,7 +75,7 @@ public class RegisterLoginManager : MonoBehaviour
 		float startTime = Time.realtimeSinceStartup;
 		
 		// Submit stays disabled while the request runs, so a second click cannot start a parallel
-		// login. It is enabled again only on error, and stays off after a successful login.
+		// login. It is enabled again on error, and after a successful login only by Logout.
 		Login_Submit.interactable = false;
 		Login_Spinner.Activate(0.2f);
 		
@@ -136,8 +136,9 @@ public class RegisterLoginManager : MonoBehaviour
 			return;
 		}
 		
-		// Regex has no IgnoreCase or anchors, so IsMatch passes if any substring fits the pattern.
-		Regex regex = new Regex(@"(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*|""(?:[\x01-\x08\x0b\x0c\x0e-\x1f!#-\x5b\x5d-\x7f]|\\[\x01-\t\x0b\x0c\x0e-\x7f])*"")@(?:(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?|\[(?:(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\.){3}(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?|[a-z0-9-]*[a-z0-9]:(?:[\x01-\x08\x0b\x0c\x0e-\x1f!-ZS-\x7f]|\\[\x01-\t\x0b\x0c\x0e-\x7f])+)\])");
+		// Case is ignored, but the regex has no anchors, so IsMatch passes if any substring fits the
+		// pattern.
+		Regex regex = new Regex(@"(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*|""(?:[\x01-\x08\x0b\x0c\x0e-\x1f!#-\x5b\x5d-\x7f]|\\[\x01-\t\x0b\x0c\x0e-\x7f])*"")@(?:(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?|\[(?:(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\.){3}(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?|[a-z0-9-]*[a-z0-9]:(?:[\x01-\x08\x0b\x0c\x0e-\x1f!-ZS-\x7f]|\\[\x01-\t\x0b\x0c\x0e-\x7f])+)\])", RegexOptions.IgnoreCase);
 		if (!regex.IsMatch(Register_Email.text))
 		{
 			Register_Error.text = "Please enter a valid email address";
@@ -199,8 +200,8 @@ public class RegisterLoginManager : MonoBehaviour
 		}
 		else
 		{
-			// Unlike login, this does not set IsLoggedIn or refresh the premium UI. Those are left
-			// to OnRegisterSuccess listeners.
+			// Unlike login, this does not refresh the premium UI. That is left to OnRegisterSuccess
+			// listeners.
 			Global.CurrentUser = new User(RegisterResult.Data[0]);
 			User.Serialize(Global.CurrentUser);
 			
@@ -215,8 +216,8 @@ public class RegisterLoginManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Clears the login flags before User.Logout and empties every field, so a new sign-in starts
-	/// blank.
+	/// Clears the login flags before User.Logout, empties every field and enables both submit
+	/// buttons again, so a new sign-in starts blank.
 	/// </summary>
 	public void Logout()
 	{
@@ -231,6 +232,9 @@ public class RegisterLoginManager : MonoBehaviour
 
 		Login_Email.text = string.Empty;
 		Login_Password.text = string.Empty;
+
+		Login_Submit.interactable = true;
+		Register_Submit.interactable = true;
 
 		// Unlike the other events, this has no null check, so OnLogout must be assigned.
 		OnLogout.Invoke();

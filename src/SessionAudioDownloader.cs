@@ -41,6 +41,7 @@ public class SessionAudioDownloader : MonoBehaviour
     Vector2 MaxBoundsOne;
 
     Coroutine DownloadRoutine;
+    WWW Downloader;
 
 
     private void Awake()
@@ -71,10 +72,9 @@ public class SessionAudioDownloader : MonoBehaviour
         if (Lerping)
             return;
 
-        // Do the popup
+        // Do the popup; EndLerping removes its handler again, so each animation end calls it once.
+        Lerping = true;
         MyAnimController.Play("Popup");
-        // The handler is added on every call and never removed, so each popup adds one more
-        // EndLerping call to every later animation end.
         MyAnimController.OnAnimationEnd += EndLerping;
     }
 
@@ -89,6 +89,7 @@ public class SessionAudioDownloader : MonoBehaviour
             return;
         
         // Do the popdown
+        Lerping = true;
         MyAnimController.Play("Popdown");
         MyAnimController.OnAnimationEnd += EndLerping;
     }
@@ -99,6 +100,7 @@ public class SessionAudioDownloader : MonoBehaviour
     void EndLerping(string NewLocation)
     {
         Lerping = false;
+        MyAnimController.OnAnimationEnd -= EndLerping;
 
         if (NewLocation == "Up")
             Up = true;
@@ -177,7 +179,7 @@ public class SessionAudioDownloader : MonoBehaviour
 
         DownloadTarget = Global.GetSingleScript(TargetType, TargetTime);
         // Divided in floating point before rounding, so 5,000,000 bytes gives 5 MB.
-        TotalSizeMB = Mathf.RoundToInt(DownloadTarget.audio_size / 1024f / 1024f);
+        TotalSizeMB = DownloadTarget == null ? 0 : Mathf.RoundToInt(DownloadTarget.audio_size / 1024f / 1024f);
 
         Progress = 0;
         Debug.Log("Progress = " + Progress);
@@ -205,8 +207,9 @@ public class SessionAudioDownloader : MonoBehaviour
 
     void Cancel()
     {
-        // Stops only the coroutine; the WWW request inside it is not disposed here.
+        // Stops the coroutine and disposes its WWW request, which ends the transfer.
         StopCoroutine(DownloadRoutine);
+        Downloader.Dispose();
         Downloading = false;
         DownloadButtonText.text = "Download";
     }
@@ -227,7 +230,7 @@ public class SessionAudioDownloader : MonoBehaviour
 
         PlatformName = "Android/";
 
-        WWW Downloader = new WWW(Global.WebFilesFolder + PlatformName + DownloadTarget.audio_url);
+        Downloader = new WWW(Global.WebFilesFolder + PlatformName + DownloadTarget.audio_url);
         Debug.Log("Downloading at " + Global.WebFilesFolder + PlatformName + DownloadTarget.audio_url);
 
         // Progress is copied only while below 1, so the bar never shows full before isDone; the
@@ -248,7 +251,7 @@ public class SessionAudioDownloader : MonoBehaviour
         SetDownloadBar(1);
 
         // An empty error string means success, and only then is the file written. On failure the
-        // label still ends at "Done!" and the complete event still fires.
+        // label shows it, the button offers the download again and the complete event does not fire.
         if (string.IsNullOrEmpty(Downloader.error))
         {
 
@@ -267,8 +270,14 @@ public class SessionAudioDownloader : MonoBehaviour
         else
         {
             Debug.LogError(Downloader.error);
+            Downloader.Dispose();
+            ProgressText.text = "Download failed - please try again later";
+            DownloadButtonText.text = "Download";
+            Downloading = false;
+            yield break;
         }
 
+        Downloader.Dispose();
         ProgressText.text = "Done!";
         Downloading = false;
 

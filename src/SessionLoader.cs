@@ -82,6 +82,7 @@ public class SessionLoader : MonoBehaviour
         }
 
         AssetBundle bundle = DownloadHandlerAssetBundle.GetContent(request);
+        request.Dispose();
 
         if (bundle == null)
         {
@@ -113,6 +114,10 @@ public class SessionLoader : MonoBehaviour
                 Clips[c] = bundle.LoadAsset<AudioClip>(AssetNames[c]);
             }
         }
+
+        // The clips stay loaded; the bundle is unloaded so the next load of this session can open it
+        // again.
+        bundle.Unload(false);
 
 
 

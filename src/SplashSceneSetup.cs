@@ -228,7 +228,7 @@ public class SplashSceneSetup : MonoBehaviour {
 #elif UNITY_STANDALONE_WIN
 				PlatformName = "Windows/";
 #endif
-				string DownloadPath = ((Application.isEditor) ? "file://" : string.Empty) + Application.streamingAssetsPath + "/" + PlatformName + LocalScripts[i].local_audio_url;
+				string DownloadPath = (Application.streamingAssetsPath.Contains("://") ? string.Empty : "file://") + Application.streamingAssetsPath + "/" + PlatformName + LocalScripts[i].local_audio_url;
 				WWW Downloader = new WWW(DownloadPath);
 				yield return Downloader;
 
@@ -239,12 +239,16 @@ public class SplashSceneSetup : MonoBehaviour {
 					else {
 						Debug.LogError(Downloader.error);
 					}
+					// Nothing is written, so the copy is tried again at the next start.
+					Downloader.Dispose();
+					continue;
 				}
 				
 				string Directory = Global.FileFolder + "/" + LocalScripts[i].local_audio_url.Substring(0, LocalScripts[i].local_audio_url.LastIndexOf("/"));
 				System.IO.Directory.CreateDirectory(Directory);
 				Debug.Log("Writing file - length is " + Downloader.bytes.Length);
 				File.WriteAllBytes(Global.FileFolder + "/" + LocalScripts[i].local_audio_url, Downloader.bytes);
+				Downloader.Dispose();
 
 				
 			}

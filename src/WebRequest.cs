@@ -129,6 +129,8 @@ public class WebRequest : MonoBehaviour
 			Result.RawData = submit.text;
 			Result.Bytes = submit.bytes;
 		}
+		
+		submit.Dispose();
 	}
 	
 	/// <summary>
@@ -229,8 +231,8 @@ public class WebRequest : MonoBehaviour
 	
 	public static IEnumerator RunRequest(GameObject caller, string url, Dictionary<string, string> fields, Action<WebRequestResult> callback)
 	{
-		// Adds a temporary WebRequest to the caller; the callback receives the result after that
-		// component is disposed, and fields must not be null.
+		// Adds a temporary WebRequest to the caller; the callback receives the result, texture
+		// included, after that component is destroyed, and fields must not be null.
 		WebRequest request = caller.AddComponent<WebRequest>();
 		request.Initialise(url);
 		foreach(KeyValuePair<string, string> kvp in fields)
@@ -256,7 +258,7 @@ public class WebRequest : MonoBehaviour
 		WebRequestResult result = request.Result;
 		
 		//We'll get rid of the reference on this object, we don't need the rest of it
-		request.Dispose();
+		Destroy(request);
 		
 		//Invoke the callback with the result
 		callback(result);

@@ -42,9 +42,15 @@ public class iOS_BundleTest : MonoBehaviour
 
         Lines.Add("Download complete. Creating audio resource...");
 
-        // GetContent's result is used without a null check, so a failed download surfaces at
-        // LoadAsset.
         AssetBundle bundle = DownloadHandlerAssetBundle.GetContent(request);
+        request.Dispose();
+
+        if (bundle == null)
+        {
+            Lines.Add("Download failed");
+            yield break;
+        }
+
         AudioClip CubeClip = bundle.LoadAsset<AudioClip>("CUBE");
 
         Lines.Add("Assigning audio source...");

@@ -22,12 +22,13 @@ namespace UnityEngine
         static string gazeName;
         static readonly CultureInfo invariant = CultureInfo.InvariantCulture;
 
-        // Empties the engine: objects, scenes, assets, clock, input, screen and store.
+        // Empties the engine: objects, scenes, assets, loaded bundles, clock, input, screen and store.
         public static void Reset()
         {
             Engine.Reset();
             SceneManager.Clear();
             Resources.Clear();
+            AssetBundle.Loaded.Clear();
             Time.Reset();
             Input.Reset();
             Random.Reset();

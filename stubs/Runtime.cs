@@ -56,9 +56,6 @@ namespace UnityEngine
     {
         public static string persistentDataPath { get; set; }
         public static string streamingAssetsPath { get; set; }
-
-        // The player runs on a desktop, as the editor does.
-        public static bool isEditor { get { return true; } }
     }
 
     public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }

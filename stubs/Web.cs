@@ -1,11 +1,13 @@
 // Stand-in for UnityEngine's WWW, WWWForm, UnityWebRequest and AssetBundle. Requests are real
 // HTTP (or file:// reads), answered on a later frame: the player waits for the answer at the next
 // frame, then hands the bytes on at a fixed rate of simulated time, so a run is repeatable.
-// The stand-in bundle format is a zip of WAV files.
+// The stand-in bundle format is a zip of WAV files; as in Unity, a bundle whose files are already
+// loaded from another bundle can't be loaded until that one is unloaded.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -87,6 +89,9 @@ namespace UnityEngine
             error = resultError;
             isDone = true;
         }
+
+        // Ends the transfer: the player advances it no further.
+        internal void Dispose() { Engine.Fetches.Remove(this); }
     }
 
     public sealed class WWWForm
@@ -112,12 +117,16 @@ namespace UnityEngine
         public string text { get { return Encoding.UTF8.GetString(fetch.body); } }
         public Dictionary<string, string> responseHeaders { get { return fetch.headers; } }
 
+        public void Dispose() { fetch.Dispose(); }
+
         // Images are not decoded: nothing draws them.
         public Texture2D texture { get { return new Texture2D(); } }
     }
 
     public sealed class AssetBundle : Object
     {
+        internal static readonly List<AssetBundle> Loaded = new List<AssetBundle>();
+
         byte[] data;
         List<string> entries;
 
@@ -129,6 +138,12 @@ namespace UnityEngine
                 {
                     var bundle = new AssetBundle { data = bytes, entries = new List<string>() };
                     foreach (ZipArchiveEntry entry in zip.Entries) if (!entry.FullName.EndsWith("/")) bundle.entries.Add(entry.FullName);
+                    if (Loaded.Exists(b => b.entries.SequenceEqual(bundle.entries)))
+                    {
+                        Debug.LogError("The AssetBundle can't be loaded: another AssetBundle with the same files is already loaded.");
+                        return null;
+                    }
+                    Loaded.Add(bundle);
                     return bundle;
                 }
             }
@@ -152,6 +167,10 @@ namespace UnityEngine
                 return length.HasValue ? new AudioClip { name = Path.GetFileNameWithoutExtension(path), length = length.Value } as T : null;
             }
         }
+
+        // Frees the bundle's files for another load. The project unloads with false, so the clips
+        // taken from it stay as they are.
+        public void Unload(bool unloadAllLoadedObjects) { Loaded.Remove(this); }
 
         static float? WavLength(Stream stream)
         {
@@ -188,6 +207,8 @@ namespace UnityEngine.Networking
 
         public bool isDone { get { return fetch != null && fetch.isDone; } }
         public float downloadProgress { get { return fetch == null ? -1 : fetch.progress; } }
+
+        public void Dispose() { fetch.Dispose(); }
     }
 
     public sealed class DownloadHandlerAssetBundle

@@ -62,7 +62,8 @@ public class AccountTests
     {
         using (Harness app = new Harness().Start("UI"))
         {
-            app.LogIn(Harness.Account(false));
+            string email = Harness.Account(false);
+            app.LogIn(email);
 
             string screen = app.Run("click Logout", "wait 1", "show");
 
@@ -71,6 +72,7 @@ public class AccountTests
             Assert.DoesNotContain("Type_Relax", screen);
             Assert.False(File.Exists(app.DataFolder + "/SavedUser.wavesfm"));
             Assert.False(Global.IsLoggedIn);
+            Assert.Contains("Button Type_Relax", app.Run("type Login_Email " + email, "type Login_Password secret", "click Login_Submit", "wait 1.5", "show"));
         }
     }
 }

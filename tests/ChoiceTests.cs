@@ -98,6 +98,12 @@ public class ChoiceTests
 
             Assert.DoesNotContain("Button Download", app.Run("wait 2.5", "show"));
             Assert.Contains("Button Mode_2D", app.Run("click Time_30", "wait 0.5", "show"));
+
+            Global.GetEntrainmentScriptByName("relax_60").audio_url = "missing.bundle";
+            string failed = app.Run("key Escape", "wait 0.5", "click Time_60", "wait 0.5", "click Download", "wait 0.5", "show");
+            Assert.Contains("Text Download_Progress: \"Download failed - please try again later\"", failed);
+            Assert.Contains("Text Download_Label: \"Download\"", failed);
+            Assert.Contains("Image DownloadIcon_Sixty", failed);
         }
     }
 }

@@ -38,6 +38,15 @@ public class ScriptTests
     }
 
     [Fact]
+    public void BackEndKeyframesNeedAtLeastTwoRows()
+    {
+        var script = new EntrainmentScript(Row(1, "relax_15", "relax", 900));
+
+        Assert.False(script.AddKeyframes(new[] { new Dictionary<string, string> { { "f_time", "0" }, { "f_frequency", "12" } } }));
+        Assert.Empty(script.FrequencyMap);
+    }
+
+    [Fact]
     public void BackEndRowsFillScriptsAndUsersThroughDBHelper()
     {
         var script = new EntrainmentScript(Row(2, "relax_30", "relax", 1800));

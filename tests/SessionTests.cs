@@ -186,6 +186,8 @@ public class ViewTests
             Assert.Equal(-40f, volume, 0);
             Assert.StartsWith("scene SwapOrientation | Portrait 1080x1920 | XR off", app.Run("wait 1.1", "show"));
             Assert.Contains("Button Type_Relax", app.Run("wait 2", "show"));
+            string again = app.Run("click Type_Relax", "wait 0.5", "click Time_15", "wait 0.5", "click Mode_2D", "key F1", "wait 5", "show");
+            Assert.Contains("Text TitleText: \"Gaze to begin\"", again);
         }
         using (Harness app = Session())
         {

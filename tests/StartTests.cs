@@ -22,6 +22,21 @@ public class StartTests
     }
 
     [Fact]
+    public void BundledAudioThatCantBeReadIsNotWrittenAndIsCopiedAtTheNextStart()
+    {
+        using (Harness app = new Harness())
+        {
+            Application.streamingAssetsPath = app.DataFolder + "/NoAssets";
+            app.Start("UI").Run("wait 2");
+            Assert.False(File.Exists(app.DataFolder + "/Audio/relax_15.bundle"));
+
+            app.Restart(Harness.ServerUrl);
+            app.Start("UI").Run("wait 2");
+            Assert.True(new FileInfo(app.DataFolder + "/Audio/relax_15.bundle").Length > 0);
+        }
+    }
+
+    [Fact]
     public void ASavedUserStartsAtTheSessionChoiceAndOfflineFromTheCachedSessions()
     {
         using (Harness app = new Harness().Start("UI"))

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Net;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -31,6 +32,26 @@ public class WebRequestTests
         Assert.Empty(login.Data);
         Assert.True(login.Errors.ContainsKey("user_error"));
         Assert.True(login.Errors.ContainsKey("dev_error"));
+    }
+
+    [Fact]
+    public void AnImageAnswerReachesTheCallerWithItsTexture()
+    {
+        string url = Harness.RefusedUrl;
+        using (var listener = new HttpListener())
+        {
+            listener.Prefixes.Add(url);
+            listener.Start();
+            listener.GetContextAsync().ContinueWith(context =>
+            {
+                context.Result.Response.Headers.Add("CONTENTTYPE", "image");
+                context.Result.Response.Close(new byte[] { 1 }, false);
+            });
+
+            WebRequestResult result = Request(url + "picture.png", new Dictionary<string, string>());
+
+            Assert.True(result.Texture != null);
+        }
     }
 
     [Fact]
