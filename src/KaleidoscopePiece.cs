@@ -157,7 +157,7 @@ public class KaleidoscopePiece : MonoBehaviour
 			}
 			else
 			{
-				TargetLocalRotation = RotationRotation * Source.localRotation;
+				TargetLocalRotation = ReflectedZ ? Quaternion.LookRotation(RotatedForward, RotatedUp) : RotationRotation * Source.localRotation;
 				
 				TargetLocalScale = OriginalSourceScale;
 			}

@@ -159,7 +159,9 @@ public class Kaleidoscope : MonoBehaviour
     private void Update()
     {
         BuildCenterRotations();
-        UpdateMaterial();
+        // The material exists only once Initialise has run.
+        if (PieceMaterial != null)
+            UpdateMaterial();
        
     }
 
@@ -258,6 +260,8 @@ public class Kaleidoscope : MonoBehaviour
     private KaleidoscopePiece CreatePiece(Transform Source, int RotationIndex, int RadialIndex, bool Reflected, bool ReflectedAboutZ)
     {
         GameObject New_Copy = Instantiate(Source.gameObject);
+        // A source hidden by an earlier build is copied hidden, so the copy is shown again.
+        New_Copy.GetComponent<Renderer>().enabled = true;
         New_Copy.name = Source.name + "_" + RotationIndex + "_" + RadialIndex;
         New_Copy.transform.parent = CopyParent;
         // Removed so copies do not run their own motion; pieces follow the source instead. Destroy

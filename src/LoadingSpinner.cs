@@ -69,8 +69,9 @@ public class LoadingSpinner : MonoBehaviour {
 	
 	public void Activate(float FadeTime)
 	{
+		// A running fade, such as a deactivation, gives way to the activation.
 		if (Fading)
-			return;
+			StopAllCoroutines();
 		
 		StartCoroutine(FadeGroup(0.0f, 1.0f, FadeTime));
 	}
@@ -116,7 +117,7 @@ public class LoadingSpinner : MonoBehaviour {
 				
 				GradientOffsets[i] += Time.deltaTime / SpinPeriods[i];
 				
-				Spinners[i].color = SpinnerColors.Evaluate(GradientOffsets[i] % 1.0f);
+				Spinners[i].color = SpinnerColors.Evaluate(Mathf.Repeat(GradientOffsets[i], 1.0f));
 			}
 		}
 	}

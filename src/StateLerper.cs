@@ -155,10 +155,11 @@ public class StateLerper : MonoBehaviour
 	IEnumerator LerpBetweenRoutine(int indexOfFirstTransform, int indexOfSecondTransform, Easing type, float time, float delayTime)
 	{
 		// Bad indices are logged and nothing else happens; OnLerpStart and OnLerpEnd are not
-		// raised.
+		// raised, and a blend this call stopped no longer counts as lerping.
 		if (indexOfFirstTransform < 0 || indexOfSecondTransform < 0 || indexOfFirstTransform >= states.Length || indexOfSecondTransform >= states.Length)
 		{
 			Debug.LogError("Error - states index out of bounds");
+			lerping = false;
 			yield break;
 		}
 

@@ -271,10 +271,12 @@ public class UIAnimationController : MonoBehaviour
 
         Animations = CopyArray;
 
-        // A removed default falls back to 0; removing an earlier entry leaves the index pointing
-        // at a different animation.
+        // A removed default falls back to 0; removing an earlier entry moves the index down with
+        // its animation.
         if (defaultStartIndex == indexOf)
             defaultStartIndex = 0;
+        else if (defaultStartIndex > indexOf)
+            defaultStartIndex--;
     }
 
     public void AddLerper(UIAnimation source)

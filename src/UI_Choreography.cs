@@ -84,7 +84,7 @@ public class UI_Choreography : MonoBehaviour
         {
             if (Controller.lastPlayedAnimation == "ShowPaymentPopup")
             {
-                Controller.Play("HidePaymentPopup");
+                HidePaymentPopup();
             }
             else if (Controller.currentLocation == "Register")
             {

@@ -47,9 +47,10 @@ public class ViewportController : MonoBehaviour {
 
     void OnDisable()
     {
-        // Turning touch mode off here means the controller comes back in gyro mode when
-        // re-enabled.
-        TouchModeOn = false;
+        // Leaving touch mode as ToggleActive does means the controller comes back in gyro mode,
+        // offset to the angle the touch left, when re-enabled.
+        if (TouchModeOn)
+            ToggleActive();
     }
 
     void Update ()
@@ -132,8 +133,9 @@ public class ViewportController : MonoBehaviour {
                     // The clamp keeps the camera from pitching past straight up or straight down.
                     TouchRotation.x = Mathf.Clamp(TouchRotation.x, -90, 90);
                     // Degrees per second since the last frame; x holds yaw and y holds pitch. This
-                    // is used for momentum after release.
-                    velocity = new Vector3(TouchRotation.y - lastAngles.x, TouchRotation.x - lastAngles.y, 0) / Time.deltaTime;
+                    // is used for momentum after release. The yaw step is taken the short way round,
+                    // so passing ±180° does not read as a turn of nearly 360°.
+                    velocity = new Vector3(Mathf.DeltaAngle(lastAngles.x, TouchRotation.y), TouchRotation.x - lastAngles.y, 0) / Time.deltaTime;
                     transform.rotation = Quaternion.Euler(TouchRotation.x, TouchRotation.y, 0); //Set my rotation to the touch delta
 
                     lastAngles = new Vector2(TouchRotation.y, TouchRotation.x);

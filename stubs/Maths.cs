@@ -301,6 +301,16 @@ namespace UnityEngine
         public static int RoundToInt(float f) => (int)Math.Round(f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
 
+        // Wraps t into 0..length, negative values included.
+        public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
+
+        // The signed turn, in degrees within -180..180, from current to target.
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = Repeat(target - current, 360f);
+            return delta > 180f ? delta - 360f : delta;
+        }
+
         // Improved Perlin noise in 2D with a fixed permutation (Fisher-Yates shuffle of 0..255, seed 0).
         private static readonly int[] perm = MakePermutation();
 

@@ -73,6 +73,11 @@ public class AnimationTests
             controller.RemoveLerper(animation, 0);
             Assert.Equal(2, animation.LerpValues.Length);
             Assert.Same(type, animation.Lerpers[0]);
+
+            controller.defaultStartIndex = controller.Animations.Length - 1;
+            string last = controller.Animations[controller.defaultStartIndex].Name;
+            controller.RemoveAnimation(0);
+            Assert.Equal(last, controller.Animations[controller.defaultStartIndex].Name);
         }
     }
 

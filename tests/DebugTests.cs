@@ -48,6 +48,9 @@ public class DebugTests
             Assert.Equal(3f, pulse.intensity, 1);
             app.Run("wait 2");
             Assert.Equal(1f, pulse.intensity, 1);
+            Harness.Find<Oscillator>("Oscillator").Type = FunctionType.Sine;
+            app.Run("wait 1");
+            Assert.Equal(3f, pulse.intensity, 1);
 
             range.Center = 5;
             Assert.Equal(4f, range.Min);

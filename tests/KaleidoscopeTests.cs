@@ -28,6 +28,19 @@ public class KaleidoscopeTests
             Assert.InRange(source.localPosition.x, 1f, 2f);
             Assert.Equal(1f, piece.ScaleFactor);
             Assert.True((kaleidoscope.CenterRotations[2] * source.localPosition - piece.transform.localPosition).magnitude < 0.05f);
+
+            kaleidoscope.ClearPieces();
+            kaleidoscope.BuildObjects();
+            var errors = new StringWriter();
+            TextWriter console = Console.Error;
+            Console.SetError(errors);
+            UnityEngine.Object.Instantiate(Resources.Load("Kaleidoscope") as GameObject);
+            app.Run("wait 0.1");
+            Console.SetError(console);
+
+            Assert.Equal(24, Pieces());
+            Assert.All(UnityEngine.Object.FindObjectsOfType<KaleidoscopePiece>(), p => Assert.True(p.GetComponent<Renderer>().enabled));
+            Assert.Empty(errors.ToString());
         }
     }
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -162,6 +163,13 @@ public class ViewTests
             Assert.False(viewport.TouchModeOn);
             app.Run("gyro 0 10 0", "wait 1");
             Assert.Equal(10 + coasted, viewport.transform.eulerAngles.y, 0);
+
+            // The same drag, released just past 180°, coasts as far.
+            float coast = coasted - released;
+            app.Run("gyro 0 " + (170 - coasted).ToString(CultureInfo.InvariantCulture) + " 0", "wait 1", "touch began 960 540", "wait 0.1", "touch moved 1152 540", "wait 0.1", "touch ended 1248 540", "wait 0.02");
+            released = viewport.transform.eulerAngles.y;
+            app.Run("wait 2");
+            Assert.Equal(coast, (viewport.transform.eulerAngles.y - released + 360) % 360, 1);
         }
     }
 

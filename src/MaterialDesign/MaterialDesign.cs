@@ -22,14 +22,13 @@ namespace MaterialDesign
 
         /// <summary>
         /// Each table is built on first use. Tablet values are 1.3 times phone, e.g. 300 ms becomes
-        /// 390 ms. Desktop returns the phone table, which is still null if it has not been built
-        /// yet.
+        /// 390 ms. Desktop uses the phone table.
         /// </summary>
         public static Dictionary<Duration, float> Durations
         {
             get
             {
-                if (type.Equals(DeviceType.Phone))
+                if (type.Equals(DeviceType.Phone) || type.Equals(DeviceType.Desktop))
                 {
                     if (durationsPhone == null)
                     {

@@ -94,7 +94,7 @@ public class Oscillator : MonoBehaviour {
 	private float GetValue() {
 		switch (Type) {
 			case FunctionType.Sine:
-				return Range.Amplitude * Mathf.Sin(t);
+				return Range.Center + Range.Amplitude * Mathf.Sin(t * 2 * Mathf.PI);
 				
 			case FunctionType.Linear:
 				return Mathf.Lerp(Range.Min, Range.Max, t % 1.0f);
