@@ -267,79 +267,65 @@ public class InnerOscillator
                 // each half remapped to 0..1. For example, t=0.75 gives 0.5.
                 if (time % 1 < 0.5f)
                 {
-                    float inpQIn1 = (time % 1) * 2f;
-                    return Mathf.Lerp(Range.Min, Range.Max, Ease.QuadraticIn(inpQIn1));
+                    return Mathf.Lerp(Range.Min, Range.Max, Ease.QuadraticIn((time % 1) * 2f));
                 }
                 else
                 {
-                    float inpQIn2 = ((time % 1) - 0.5f) * 2f;
-                    return Mathf.Lerp(Range.Max, Range.Min, Ease.QuadraticIn(inpQIn2));
+                    return Mathf.Lerp(Range.Max, Range.Min, Ease.QuadraticIn(((time % 1) - 0.5f) * 2f));
                 }
             case FunctionType.QuadraticOut:
                 if (time % 1 < 0.5f)
                 {
-                    float inpQOut1 = (time % 1) * 2f;
-                    return Mathf.Lerp(Range.Min, Range.Max, Ease.QuadraticOut(inpQOut1));
+                    return Mathf.Lerp(Range.Min, Range.Max, Ease.QuadraticOut((time % 1) * 2f));
                 }
                 else
                 {
-                    float inpQOut2 = ((time % 1) - 0.5f) * 2f;
-                    return Mathf.Lerp(Range.Max, Range.Min, Ease.QuadraticOut(inpQOut2));
+                    return Mathf.Lerp(Range.Max, Range.Min, Ease.QuadraticOut(((time % 1) - 0.5f) * 2f));
                 }
             case FunctionType.QuadraticInOut:
                 if (time % 1 < 0.5f)
                 {
-                    float inpQID1 = (time % 1) * 2f;
-                    return Mathf.Lerp(Range.Min, Range.Max, Ease.QuadraticInOut(inpQID1));
+                    return Mathf.Lerp(Range.Min, Range.Max, Ease.QuadraticInOut((time % 1) * 2f));
                 }
                 else
                 {
-                    float inpQID2 = ((time % 1) - 0.5f) * 2f;
-                    return Mathf.Lerp(Range.Max, Range.Min, Ease.QuadraticInOut(inpQID2));
+                    return Mathf.Lerp(Range.Max, Range.Min, Ease.QuadraticInOut(((time % 1) - 0.5f) * 2f));
                 }
             case FunctionType.CubicIn:
                 if (time % 1 < 0.5f)
                 {
-                    float inpCIn1 = (time % 1) * 2f;
-                    return Mathf.Lerp(Range.Min, Range.Max, Ease.CubicIn(inpCIn1));
+                    return Mathf.Lerp(Range.Min, Range.Max, Ease.CubicIn((time % 1) * 2f));
                 }
                 else
                 {
-                    float inpCIn2 = ((time % 1) - 0.5f) * 2f;
-                    return Mathf.Lerp(Range.Max, Range.Min, Ease.CubicIn(inpCIn2));
+                    return Mathf.Lerp(Range.Max, Range.Min, Ease.CubicIn(((time % 1) - 0.5f) * 2f));
                 }
             case FunctionType.CubicOut:
                 if (time % 1 < 0.5f)
                 {
-                    float inpCOut1 = (time % 1) * 2f;
-                    return Mathf.Lerp(Range.Min, Range.Max, Ease.CubicOut(inpCOut1));
+                    return Mathf.Lerp(Range.Min, Range.Max, Ease.CubicOut((time % 1) * 2f));
                 }
                 else
                 {
-                    float inpCOut2 = ((time % 1) - 0.5f) * 2f;
-                    return Mathf.Lerp(Range.Max, Range.Min, Ease.CubicOut(inpCOut2));
+                    return Mathf.Lerp(Range.Max, Range.Min, Ease.CubicOut(((time % 1) - 0.5f) * 2f));
                 }
             case FunctionType.CubicInOut:
                 if (time % 1 < 0.5f)
                 {
-                    float inpCIO1 = (time % 1) * 2f;
-                    return Mathf.Lerp(Range.Min, Range.Max, Ease.CubicInOut(inpCIO1));
+                    return Mathf.Lerp(Range.Min, Range.Max, Ease.CubicInOut((time % 1) * 2f));
                 }
                 else
                 {
-                    float inpCIO2 = ((time % 1) - 0.5f) * 2f;
-                    return Mathf.Lerp(Range.Max, Range.Min, Ease.CubicInOut(inpCIO2));
+                    return Mathf.Lerp(Range.Max, Range.Min, Ease.CubicInOut(((time % 1) - 0.5f) * 2f));
                 }
             case FunctionType.Triangle:
                 if (time % 1 < 0.5f)
                 {
-                    float inp1 = (time % 1) * 2;
-                    return Mathf.Lerp(Range.Min, Range.Max, inp1);
+                    return Mathf.Lerp(Range.Min, Range.Max, (time % 1) * 2);
                 }
                 else
                 {
-                    float inp2 = ((time % 1) - 0.5f) * 2;
-                    return Mathf.Lerp(Range.Max, Range.Min, inp2);
+                    return Mathf.Lerp(Range.Max, Range.Min, ((time % 1) - 0.5f) * 2);
                 }
             case FunctionType.Square:
                 if (time % 1 < 0.5f)

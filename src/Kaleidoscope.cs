@@ -122,9 +122,7 @@ public class Kaleidoscope : MonoBehaviour
         for (int i = 0; i < CenterRotations.Length; i++)
         {
             rotation_step = Center.rotation * rotation_step;
-            // Copied component by component so each stored entry is separate from the running
-            // product.
-            CenterRotations[i] = new Quaternion(rotation_step.x, rotation_step.y, rotation_step.z, rotation_step.w);
+            CenterRotations[i] = rotation_step;
         }
     }
 

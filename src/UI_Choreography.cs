@@ -293,7 +293,7 @@ public class UI_Choreography : MonoBehaviour
         }
         if (time == 2)
         {
-            ExperienceIntention.ExperienceLength = ExperienceIntention.Length.Sixty; ;
+            ExperienceIntention.ExperienceLength = ExperienceIntention.Length.Sixty;
         }
 
         CurrentSelectedTime = time;
