@@ -147,9 +147,9 @@ public class Global
                 {
                     BinaryFormatter bf = new BinaryFormatter();
                     bf.Binder = new SavedScriptsBinder();
-                    EntrainmentScript[] Scrps = (EntrainmentScript[])bf.Deserialize(fileStream);
+                    EntrainmentScript[] SavedScripts = (EntrainmentScript[])bf.Deserialize(fileStream);
                     success = true;
-                    return Scrps;
+                    return SavedScripts;
                 }
             }
             catch (System.Exception e)

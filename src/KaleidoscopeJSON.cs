@@ -212,34 +212,34 @@ public class KaleidoscopeJSON : MonoBehaviour
 	{
 		Kaleidoscope res = Instantiate(Resources.Load("Kaleidoscope") as GameObject).GetComponent<Kaleidoscope>();
 
-		JSONNode JSONObject = JSON.Parse(JSONString);
+		JSONNode Root = JSON.Parse(JSONString);
 		
 		// TRANSFORM
-		res.transform.position = new Vector3 (JSONObject ["Transform"]["Position"]["x"].AsFloat, JSONObject ["Transform"]["Position"]["y"].AsFloat, JSONObject ["Transform"]["Position"]["z"].AsFloat);
-		res.transform.localEulerAngles = new Vector3 (JSONObject ["Transform"]["Rotation"]["x"].AsFloat, JSONObject ["Transform"]["Rotation"]["y"].AsFloat, JSONObject ["Transform"]["Rotation"]["z"].AsFloat);
-		res.transform.localScale = new Vector3 (JSONObject ["Transform"]["Scale"]["x"].AsFloat, JSONObject ["Transform"]["Scale"]["y"].AsFloat, JSONObject ["Transform"]["Scale"]["z"].AsFloat);
+		res.transform.position = new Vector3 (Root ["Transform"]["Position"]["x"].AsFloat, Root ["Transform"]["Position"]["y"].AsFloat, Root ["Transform"]["Position"]["z"].AsFloat);
+		res.transform.localEulerAngles = new Vector3 (Root ["Transform"]["Rotation"]["x"].AsFloat, Root ["Transform"]["Rotation"]["y"].AsFloat, Root ["Transform"]["Rotation"]["z"].AsFloat);
+		res.transform.localScale = new Vector3 (Root ["Transform"]["Scale"]["x"].AsFloat, Root ["Transform"]["Scale"]["y"].AsFloat, Root ["Transform"]["Scale"]["z"].AsFloat);
 		
 		// CENTER TRANSFORM
-		res.Center.position = new Vector3 (JSONObject ["CenterTransform"]["Position"]["x"].AsFloat, JSONObject ["CenterTransform"]["Position"]["y"].AsFloat, JSONObject ["CenterTransform"]["Position"]["z"].AsFloat);
-		res.Center.localEulerAngles = new Vector3 (JSONObject ["CenterTransform"]["Rotation"]["x"].AsFloat, JSONObject ["CenterTransform"]["Rotation"]["y"].AsFloat, JSONObject ["CenterTransform"]["Rotation"]["z"].AsFloat);
-		res.Center.localScale = new Vector3 (JSONObject ["CenterTransform"]["Scale"]["x"].AsFloat, JSONObject ["CenterTransform"]["Scale"]["y"].AsFloat, JSONObject ["CenterTransform"]["Scale"]["z"].AsFloat);
+		res.Center.position = new Vector3 (Root ["CenterTransform"]["Position"]["x"].AsFloat, Root ["CenterTransform"]["Position"]["y"].AsFloat, Root ["CenterTransform"]["Position"]["z"].AsFloat);
+		res.Center.localEulerAngles = new Vector3 (Root ["CenterTransform"]["Rotation"]["x"].AsFloat, Root ["CenterTransform"]["Rotation"]["y"].AsFloat, Root ["CenterTransform"]["Rotation"]["z"].AsFloat);
+		res.Center.localScale = new Vector3 (Root ["CenterTransform"]["Scale"]["x"].AsFloat, Root ["CenterTransform"]["Scale"]["y"].AsFloat, Root ["CenterTransform"]["Scale"]["z"].AsFloat);
 		
 		// KALEIDO PARAMETERS
-		res.Reflect = JSONObject ["Reflect"].AsBool;
-		res.ReflectAboutZ = JSONObject ["ReflectAboutZ"].AsBool;
-		res.Rotations = JSONObject ["Rotations"].AsInt;
-		res.Radials = JSONObject ["Radials"].AsInt;
-		res.RadialScaleOffset = JSONObject ["RadialScaleOffset"].AsFloat;
+		res.Reflect = Root ["Reflect"].AsBool;
+		res.ReflectAboutZ = Root ["ReflectAboutZ"].AsBool;
+		res.Rotations = Root ["Rotations"].AsInt;
+		res.Radials = Root ["Radials"].AsInt;
+		res.RadialScaleOffset = Root ["RadialScaleOffset"].AsFloat;
 		
 		// MATERIAL PARAMETERS
-		res.MaterialParams.ColorA = new Color (JSONObject ["Material"]["ColorA"]["r"].AsFloat, JSONObject ["Material"]["ColorA"]["g"].AsFloat, JSONObject ["Material"]["ColorA"]["b"].AsFloat, JSONObject ["Material"]["ColorA"]["a"].AsFloat);
-		res.MaterialParams.ColorB = new Color (JSONObject ["Material"]["ColorB"]["r"].AsFloat, JSONObject ["Material"]["ColorB"]["g"].AsFloat, JSONObject ["Material"]["ColorB"]["b"].AsFloat, JSONObject ["Material"]["ColorB"]["a"].AsFloat);
-		res.MaterialParams.ShiftSpeed = JSONObject ["Material"]["ShiftSpeed"].AsFloat;
-		res.MaterialParams.Variance = JSONObject ["Material"]["Variance"].AsFloat;
+		res.MaterialParams.ColorA = new Color (Root ["Material"]["ColorA"]["r"].AsFloat, Root ["Material"]["ColorA"]["g"].AsFloat, Root ["Material"]["ColorA"]["b"].AsFloat, Root ["Material"]["ColorA"]["a"].AsFloat);
+		res.MaterialParams.ColorB = new Color (Root ["Material"]["ColorB"]["r"].AsFloat, Root ["Material"]["ColorB"]["g"].AsFloat, Root ["Material"]["ColorB"]["b"].AsFloat, Root ["Material"]["ColorB"]["a"].AsFloat);
+		res.MaterialParams.ShiftSpeed = Root ["Material"]["ShiftSpeed"].AsFloat;
+		res.MaterialParams.Variance = Root ["Material"]["Variance"].AsFloat;
 		
-		res.PositionRandomisation = JSONObject ["PositionRandomisation"].AsFloat;
-		res.RotationRandomisation = JSONObject ["RotationRandomisation"].AsFloat;
-		res.ScaleRandomisation = JSONObject ["ScaleRandomisation"].AsFloat;
+		res.PositionRandomisation = Root ["PositionRandomisation"].AsFloat;
+		res.RotationRandomisation = Root ["RotationRandomisation"].AsFloat;
+		res.ScaleRandomisation = Root ["ScaleRandomisation"].AsFloat;
 		
 		// CHILD OBJECTS
 		while (res.ObjectSource.childCount > 0)
@@ -249,20 +249,20 @@ public class KaleidoscopeJSON : MonoBehaviour
 			Destroy( oldchild.gameObject );
 		}
 
-		for (int i = 0; i < JSONObject["Objects"].AsArray.Count; i++)
+		for (int i = 0; i < Root["Objects"].AsArray.Count; i++)
 		{
 			// The child's GameObject name is not read back from the JSON, so loaded children are
 			// renamed by their index.
 			GameObject newchild = new GameObject("Kaleido Object " + i);
 			newchild.transform.parent = res.ObjectSource;
 			
-			newchild.transform.localPosition = new Vector3 (JSONObject["Objects"][i]["Transform"]["Position"]["x"].AsFloat, JSONObject["Objects"][i]["Transform"]["Position"]["y"].AsFloat, JSONObject["Objects"][i]["Transform"]["Position"]["z"].AsFloat);
-			newchild.transform.localEulerAngles = new Vector3 (JSONObject["Objects"][i]["Transform"]["Rotation"]["x"].AsFloat, JSONObject["Objects"][i]["Transform"]["Rotation"]["y"].AsFloat, JSONObject["Objects"][i]["Transform"]["Rotation"]["z"].AsFloat);
-			newchild.transform.localScale = new Vector3 (JSONObject["Objects"][i]["Transform"]["Scale"]["x"].AsFloat, JSONObject["Objects"][i]["Transform"]["Scale"]["y"].AsFloat, JSONObject["Objects"][i]["Transform"]["Scale"]["z"].AsFloat);
+			newchild.transform.localPosition = new Vector3 (Root["Objects"][i]["Transform"]["Position"]["x"].AsFloat, Root["Objects"][i]["Transform"]["Position"]["y"].AsFloat, Root["Objects"][i]["Transform"]["Position"]["z"].AsFloat);
+			newchild.transform.localEulerAngles = new Vector3 (Root["Objects"][i]["Transform"]["Rotation"]["x"].AsFloat, Root["Objects"][i]["Transform"]["Rotation"]["y"].AsFloat, Root["Objects"][i]["Transform"]["Rotation"]["z"].AsFloat);
+			newchild.transform.localScale = new Vector3 (Root["Objects"][i]["Transform"]["Scale"]["x"].AsFloat, Root["Objects"][i]["Transform"]["Scale"]["y"].AsFloat, Root["Objects"][i]["Transform"]["Scale"]["z"].AsFloat);
 			
 			// The path is built from the saved MeshName, so a mesh renamed or moved out of
 			// Resources/Meshes loads as an empty array, and taking index 0 then throws.
-			Mesh[] meshes = Resources.LoadAll<Mesh>("Meshes/" + JSONObject["Objects"][i]["MeshName"]);
+			Mesh[] meshes = Resources.LoadAll<Mesh>("Meshes/" + Root["Objects"][i]["MeshName"]);
 
 			newchild.AddComponent<MeshFilter>().mesh = meshes[0];
 			MeshRenderer newrenderer = newchild.AddComponent<MeshRenderer>();
@@ -290,10 +290,10 @@ public class KaleidoscopeJSON : MonoBehaviour
 			
 			for (int j = 0; j < listNames.Length; j++)
 			{
-				OscillatorList[j].Enabled = JSONObject["Objects"][i]["Oscillators"][listNames[j]]["Enabled"].AsBool;
-				OscillatorList[j].Shape = (FunctionType)JSONObject["Objects"][i]["Oscillators"][listNames[j]]["Shape"].AsInt;
-				OscillatorList[j].Period = JSONObject["Objects"][i]["Oscillators"][listNames[j]]["Period"].AsFloat;
-				OscillatorList[j].Range = new OscillatorRange(JSONObject["Objects"][i]["Oscillators"][listNames[j]]["Min"].AsFloat, JSONObject["Objects"][i]["Oscillators"][listNames[j]]["Max"].AsFloat);
+				OscillatorList[j].Enabled = Root["Objects"][i]["Oscillators"][listNames[j]]["Enabled"].AsBool;
+				OscillatorList[j].Shape = (FunctionType)Root["Objects"][i]["Oscillators"][listNames[j]]["Shape"].AsInt;
+				OscillatorList[j].Period = Root["Objects"][i]["Oscillators"][listNames[j]]["Period"].AsFloat;
+				OscillatorList[j].Range = new OscillatorRange(Root["Objects"][i]["Oscillators"][listNames[j]]["Min"].AsFloat, Root["Objects"][i]["Oscillators"][listNames[j]]["Max"].AsFloat);
 			}
 		}
 		

@@ -114,16 +114,16 @@ public class KaleidoscopePiece : MonoBehaviour
 		
 		
 		
-		Quaternion RotationRotation = Kaleido.CenterRotations[RotationIndex];
-		Vector3 Right = RotationRotation * Kaleido.transform.right;
+		Quaternion CenterRotation = Kaleido.CenterRotations[RotationIndex];
+		Vector3 Right = CenterRotation * Kaleido.transform.right;
 		
-		Vector3 RotatedForward = RotationRotation * OriginalSourceForward;
-		Vector3 RotatedUp = RotationRotation * OriginalSourceUp;
+		Vector3 RotatedForward = CenterRotation * OriginalSourceForward;
+		Vector3 RotatedUp = CenterRotation * OriginalSourceUp;
 		
 		
 		if (Reflected)
 		{
-			TargetLocalPosition = Vector3.Reflect(RotationRotation * OriginalSourcePosition, Right) * (RadialIndex + 1);
+			TargetLocalPosition = Vector3.Reflect(CenterRotation * OriginalSourcePosition, Right) * (RadialIndex + 1);
 			
 			Vector3 PositionDirection = TargetLocalPosition.normalized;
 			if (RadialIndex % 2 == 1)
@@ -146,7 +146,7 @@ public class KaleidoscopePiece : MonoBehaviour
 		{
 			// the center object is euclid's stick, so for each radial layer the sticks slightly translate away from the centre
 			// otherwise it will look like stacked planes
-			TargetLocalPosition = RotationRotation * OriginalSourcePosition * (RadialIndex + 1);
+			TargetLocalPosition = CenterRotation * OriginalSourcePosition * (RadialIndex + 1);
 			
 			Vector3 PositionDirection = TargetLocalPosition.normalized;
 			if (RadialIndex % 2 == 1)
@@ -157,7 +157,7 @@ public class KaleidoscopePiece : MonoBehaviour
 			}
 			else
 			{
-				TargetLocalRotation = ReflectedZ ? Quaternion.LookRotation(RotatedForward, RotatedUp) : RotationRotation * Source.localRotation;
+				TargetLocalRotation = ReflectedZ ? Quaternion.LookRotation(RotatedForward, RotatedUp) : CenterRotation * Source.localRotation;
 				
 				TargetLocalScale = OriginalSourceScale;
 			}
